@@ -140,6 +140,7 @@ public class Player : MonoBehaviour {
 			// attach.
 			activeHook = currentHook.GetComponent<HingeJoint2D>(); // 获取目标对象身上的组件
 			activeHook.connectedBody = rb2d;
+			activeHook.GetComponent<SpriteRenderer>().sprite = activehookSprite;
 			isMoving = true;
 			// 效果
 			line.enabled = true;
