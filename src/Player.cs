@@ -101,14 +101,13 @@ public class Player : MonoBehaviour {
 		}
 
 		// 延迟0.2执行, 防止跳到游玩页面直接死亡
-		Invoke("setGameOver", 0.2f);
+		Invoke("setGameStart", 0.2f);
 	}
 
 	/// <summary>
-	/// This enables input rather than ending the game. Taps during the first 0.2 s after Start are
-	/// ignored.
+	/// Enables input. Taps during the first 0.2 s after Start are ignored.
 	/// </summary>
-	private void setGameOver() {
+	private void setGameStart() {
 		isGameStart = true;
 	}
 
@@ -155,7 +154,7 @@ public class Player : MonoBehaviour {
 	/// <summary>
 	/// 鼠标抬起后脱钩
 	/// </summary>
-	private void dettachingToHook() {
+	private void DetachingFromHook() {
 		isChangeAction = false;
 		isMoving = false;
 		line.enabled = false;
@@ -223,10 +222,10 @@ public class Player : MonoBehaviour {
 					CanvasScript.instance.continueGame();
 					return;
 				}
-				// Detaching only follows an attach, so currentHook is set when dettachingToHook
+				// Detaching only follows an attach, so currentHook is set when DetachingFromHook
 				// runs.
 				if(isChangeAction) {
-					dettachingToHook();
+					DetachingFromHook();
 				}
 			}
 
