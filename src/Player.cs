@@ -51,7 +51,7 @@ public class Player : MonoBehaviour {
 	/// <summary>
 	/// 主要用来判断当前小球是否在挂钩动作还是自由落体动作
 	/// </summary>
-	private bool isChangeAction; // 用来判断改变的状态
+	private bool isHooked; // 用来判断改变的状态
 
 	// 当前动作的挂钩
 	private HingeJoint2D currentActiveHook;
@@ -117,7 +117,7 @@ public class Player : MonoBehaviour {
 	/// </summary>
 	private void AttachingToHook() {
 		// 改变状态
-		isChangeAction = true;
+		isHooked = true;
 		// 声音
 		cScript.audioSource.PlayOneShot(cScript.swing);
 		// 关闭轨迹图像
@@ -155,7 +155,7 @@ public class Player : MonoBehaviour {
 	/// 鼠标抬起后脱钩
 	/// </summary>
 	private void DetachingFromHook() {
-		isChangeAction = false;
+		isHooked = false;
 		isMoving = false;
 		line.enabled = false;
 		trail.enabled = true;
@@ -224,7 +224,7 @@ public class Player : MonoBehaviour {
 				}
 				// Detaching only follows an attach, so currentHook is set when DetachingFromHook
 				// runs.
-				if(isChangeAction) {
+				if(isHooked) {
 					DetachingFromHook();
 				}
 			}
@@ -238,9 +238,9 @@ public class Player : MonoBehaviour {
 				if(dir.y > 0) {
 					transform.RotateAround(currentHook.transform.position, Vector3.forward, dir.x * Time.deltaTime);
 						// 角色旋转;
-						Vector3 dd = currentHook.transform.position - transform.position;
-						dd.Normalize();
-						angle = Mathf.Atan2(dd.y, dd.x) * Mathf.Rad2Deg;
+						Vector3 toHook = currentHook.transform.position - transform.position;
+						toHook.Normalize();
+						angle = Mathf.Atan2(toHook.y, toHook.x) * Mathf.Rad2Deg;
 						// Subtracting 90 turns the sprite's up axis toward the hook.
 						transform.rotation = Quaternion.Slerp(transform.rotation,
 							Quaternion.Euler(0f, 0f, angle - 90f), Time.deltaTime * 10);
@@ -263,7 +263,7 @@ public class Player : MonoBehaviour {
 			}
 
 			// 切换图片
-			if(isChangeAction) {
+			if(isHooked) {
 				// The sprite faces the side of the hook the player is on.
 				if(currentActiveHook.transform.position.x > gameObject.transform.position.x) {
 					playerSpriteRenderer.sprite = playerLeftSprite[selection];
@@ -291,7 +291,7 @@ public class Player : MonoBehaviour {
 
 	void OnTriggerEnter2D (Collider2D collider) { // 撞击 GameOver 结算, Finish 庆祝
 
-		if (!isChangeAction)
+		if (!isHooked)
 			playerSpriteRenderer.sprite = playerBallSprite[selection];
 		if(cScript == null) {
 			return;
@@ -302,12 +302,12 @@ public class Player : MonoBehaviour {
 			// 如果是着陆地
 			cScript.audioSource.PlayOneShot(cScript.fail);
 			// 调用一个延迟
-			Invoke("afteraSec", 2f);
+			Invoke("ReloadScene", 2f);
 		}
 
 		if(collider.tag == "Finish" && !cScript.levelCompleteGO.activeInHierarchy) {
 			Debug.Log("游戏结束");
-			isChangeAction = false;
+			isHooked = false;
 			trail.enabled = false;
 			line.enabled = false;
 			Time.timeScale = 1f;
@@ -339,7 +339,7 @@ public class Player : MonoBehaviour {
 		gameObject.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
 	}
 
-	void afteraSec() {
+	void ReloadScene() {
 		// 二次加载场景
 		SceneManager.LoadScene(SceneManager.GetActiveScene().name);
 	}
