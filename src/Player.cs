@@ -121,8 +121,7 @@ public class Player : MonoBehaviour {
 		// 声音
 		cScript.audioSource.PlayOneShot(cScript.swing);
 		// 关闭轨迹图像
-		trail.
-		enabled = false;
+		trail.enabled = false;
 		if(activeHook != null) {
 			// 有关联到下一个钩子,那么进行如下操作
 			activeHook.connectedBody = rb2d;
@@ -134,7 +133,7 @@ public class Player : MonoBehaviour {
 			line.enabled = true;
 			// 速度
 			rb2d.velocity = new Vector2(rotationSpeed * Time.deltaTime, 0f);
-		} else if (activeHook == null) {
+		} else {
 			// Used when activeHook is null, so currentHook must already be set by an earlier
 			// attach.
 			activeHook = currentHook.GetComponent<HingeJoint2D>(); // 获取目标对象身上的组件
