@@ -50,10 +50,10 @@ public class Shop : MonoBehaviour
         SetCharacter(selectionIndex);
 
         //如果广告为0就触发
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < adInitNumber.Length; i++)
         {
             // Each character's remaining ad count defaults to its adInitNumber entry, so character
-            // 0 starts unlocked. The loop assumes at least six characters.
+            // 0 starts unlocked. The loop assumes a character for each entry.
             if (GetAdSurplusNumber(i, adInitNumber[i]) > 0)
             {
                 character[i].transform.Find("greenFrame").gameObject.SetActive(false);
